@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Net.Http;
+using System.Diagnostics;
+using System.Threading.Tasks;
+using App1;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using System.Net;
+
+
+namespace App1
+{
+    public class AcquaintanceRestService : AcquaintanceIRestService
+    {
+        HttpClient client;
+        public List<Contact> Items { get; private set; }
+        public List<Contact> venues { get; private set; }
+
+        public AcquaintanceRestService()
+        {
+            Debug.WriteLine("JSON tried First");
+            client = new HttpClient();
+            client.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", "Mozilla/5.0 (Windows NT 6.1; WOW64; rv:10.0) Gecko/20100101 Firefox/10.0");
+
+        }
+
+        public async Task<List<Contact>> RefreshDataAsync(int id,int meetid,String pin)
+        {
+            Debug.WriteLine("JSON tried 3");
+            Items = new List<Contact>();
+            var cont = new Contact(meetid);
+
+            venues = new List<Contact>();
+
+            string toEncrypt = id + "," + pin + "," + DateTime.UtcNow.ToString("s");
+            string encrypted = DependencyService.Get<EncryptionInterface>().Encrypt(toEncrypt, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
+            String encoded = WebUtility.UrlEncode(encrypted);
+
+            string urlToSend = string.Format(Constants.MainURL + "getUser&userid={0}", encoded);
+            var uri = new Uri(urlToSend);
+            try
+            {
+                HttpResponseMessage response = client.GetAsync(uri).Result;
+                if (response.IsSuccessStatusCode)
+                {
+                    string content = await response.Content.ReadAsStringAsync();
+                }
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine("JSON tried exception");
+            }
+
+            return venues;
+        }
+
+        public async Task SaveTodoItemAsync(Contact item)
+        {
+
+            string toEncrypt = User.id + "," + DateTime.UtcNow.ToString("s");
+            string encrypted = DependencyService.Get<EncryptionInterface>().Encrypt(toEncrypt, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
+            String encoded = WebUtility.UrlEncode(encrypted);
+            string FullUri = Constants.MainURL;
+            string addon = "setAcquaintance&userid={0}";
+            FullUri = FullUri + addon;
+            var uri = new Uri(string.Format(FullUri, encoded));
+            try
+            {
+                var json = JsonConvert.SerializeObject(item);
+                var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+                HttpResponseMessage response = await client.PostAsync(uri, content);
+                if (response.IsSuccessStatusCode)
+                {
+                    Debug.WriteLine("Send successfull");
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        public async Task DeleteTodoItemAsync(string id)
+        {
+            var uri = new Uri(string.Format(Constants.MainURL, id));
+            try
+            {
+                var response = await client.DeleteAsync(uri);
+                if (response.IsSuccessStatusCode)
+                {
+                }
+            }
+
+            catch (Exception ex)
+            {
+            }
+        }
+    }
+}
