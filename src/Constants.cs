@@ -24,7 +24,7 @@ namespace App1
         /// they are grouped with.
         /// </summary>
         public static int PasswordIterations = 2;
-        public static string InitVector = "<INIT_VECTOR>";
+        public static string InitVector = "<INIT_VECTOR_16>";
         public static int KeySize = 256;
 
         //URL

@@ -4,7 +4,6 @@ using System.Net.Http;
 using Xamarin.Forms;
 using Newtonsoft.Json;
 using ZXing.Net.Mobile.Forms;
-using ZXing.Mobile;
 using System.Threading.Tasks;
 using PCLStorage;
 

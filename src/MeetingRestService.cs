@@ -33,7 +33,7 @@ namespace App1
             venues = new List<Meeting>();
 
             //encryption part
-            var toEncrypt = User.token + "," + DateTime.UtcNow.ToString("s");
+            var toEncrypt = User.id + "," + DateTime.UtcNow.ToString("s");
 
             var encrypted = DependencyService.Get<EncryptionInterface>().Encrypt(toEncrypt,Constants.InvPassPhrase,Constants.InvSaltValue,"",Constants.PasswordIterations,Constants.InitVector,Constants.KeySize);
             var encoded = WebUtility.UrlEncode(encrypted);

@@ -225,7 +225,7 @@ namespace App1
 							client.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", "Mozilla/5.0 (Windows NT 6.1; WOW64; rv:10.0) Gecko/20100101 Firefox/10.0");
 
 							var toSend = su.id + "," + DateTime.UtcNow.ToString ("s");
-							var token = DependencyService.Get<AppSpecific.EncryptionInterface> (DependencyFetchTarget.GlobalInstance).
+							var token = DependencyService.Get<EncryptionInterface> (DependencyFetchTarget.GlobalInstance).
 							                             Encrypt (toSend, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
 							var encoded = System.Net.WebUtility.UrlEncode (token);
 
@@ -334,7 +334,7 @@ namespace App1
 				{
 					client.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", "Mozilla/5.0 (Windows NT 6.1; WOW64; rv:10.0) Gecko/20100101 Firefox/10.0");
 					var toSend = su.id + "," + su.validationPin + "," + DateTime.UtcNow.ToString("s");
-					var token = DependencyService.Get<AppSpecific.EncryptionInterface>(DependencyFetchTarget.GlobalInstance).
+					var token = DependencyService.Get<EncryptionInterface>(DependencyFetchTarget.GlobalInstance).
 															 Encrypt(toSend, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
 					var encoded = System.Net.WebUtility.UrlEncode(token);
 

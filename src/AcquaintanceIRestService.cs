@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace App1
+{
+    public interface AcquaintanceIRestService
+    {
+        Task<List<Contact>> RefreshDataAsync(int id, int meetid, string pin);
+
+        Task SaveTodoItemAsync(Contact item);
+
+        Task DeleteTodoItemAsync(string id);
+    }
+}

@@ -1,0 +1,7 @@
+namespace App1
+{
+    public interface SaveContactInterface
+    {
+        string SaveContact(Contact contact);
+    }
+}

@@ -1,0 +1,7 @@
+namespace App1
+{
+    public interface VibrationInterface
+    {
+        void Vibration();
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace App1.Tests
+{
+    /// <summary>
+    /// Points the app's local storage at a fresh folder for one test.
+    /// </summary>
+    public class Storage : IDisposable
+    {
+        public string Root { get; } = Path.Combine(Path.GetTempPath(), "meetme-" + Guid.NewGuid().ToString("N"));
+
+        public Storage()
+        {
+            Environment.SetEnvironmentVariable("MEETME_STORAGE", Root);
+        }
+
+        public string Read(string file)
+        {
+            return File.ReadAllText(Path.Combine(Root, "RalbevoMeetMe", file));
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(Root))
+                Directory.Delete(Root, true);
+        }
+    }
+}
