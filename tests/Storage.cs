@@ -23,6 +23,12 @@ namespace App1.Tests
             return File.ReadAllText(Path.Combine(Root, "RalbevoMeetMe", file));
         }
 
+        public void Write(string file, string text)
+        {
+            Directory.CreateDirectory(Path.Combine(Root, "RalbevoMeetMe"));
+            File.WriteAllText(Path.Combine(Root, "RalbevoMeetMe", file), text);
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(Root))

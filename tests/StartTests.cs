@@ -1,0 +1,43 @@
+using System.Linq;
+using App1.Host;
+using Xamarin.Forms;
+using Xunit;
+
+namespace App1.Tests
+{
+    public class StartTests
+    {
+        const string SignedIn = "{\"id\":1001,\"fname\":\"Papadopoulou Maria\",\"scanned\":true,\"shareInfo\":\"111111\"," +
+            "\"shareDictionary\":{\"name\":true,\"email\":true,\"phone\":true,\"occupation\":true,\"profession\":true,\"scientific_field\":true}}";
+
+        static Page StartWith(string storedUser)
+        {
+            using (var storage = new Storage())
+            {
+                if (storedUser != null)
+                    storage.Write("currentuser.txt", storedUser);
+                using (Phone phone = Phone.Start(() => new App()))
+                {
+                    phone.WaitFor(() => phone.Screen != null);
+                    Assert.Empty(phone.Errors);
+                    return phone.Run(() => phone.App.MainPage);
+                }
+            }
+        }
+
+        [Fact]
+        public void StartShowsScannerUntilAScannedUserIsStored()
+        {
+            var none = Assert.IsType<NavigationPage>(StartWith(null));
+            Assert.IsType<CustomScanPage>(none.CurrentPage);
+
+            var signedIn = Assert.IsType<NavigationPage>(StartWith(SignedIn));
+            var tabs = Assert.IsType<FunctionTab>(signedIn.CurrentPage);
+            Assert.Equal(new[] { "Meet", "Me", "List" }, tabs.Children.Select(p => p.Title));
+            Assert.IsType<MeetPage>(tabs.CurrentPage);
+
+            var notScanned = Assert.IsType<NavigationPage>(StartWith(SignedIn.Replace("\"scanned\":true", "\"scanned\":false")));
+            Assert.IsType<CustomScanPage>(notScanned.CurrentPage);
+        }
+    }
+}
