@@ -1,16 +1,11 @@
-// The start: the stand-in phone loads the app; each argument is then scanned as a badge. After
+// The start: the stand-in phone loads the app (against the event server MEETME_SERVER names); each argument is then scanned as a badge. After
 // each step it prints the alerts shown and the page on screen.
 using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using App1;
 using App1.Host;
 using Xamarin.Forms;
-
-string server = Environment.GetEnvironmentVariable("MEETME_SERVER");
-if (!string.IsNullOrEmpty(server))
-    Constants.MainURL = server.TrimEnd('/') + new Uri(Constants.MainURL).PathAndQuery;
 
 using Phone phone = Phone.Start(() => new App());
 int printed = 0;

@@ -12,16 +12,14 @@ namespace App1.Tests
 
         static Page StartWith(string storedUser)
         {
-            using (var storage = new Storage())
+            using (var bed = new Bed())
             {
                 if (storedUser != null)
-                    storage.Write("currentuser.txt", storedUser);
-                using (Phone phone = Phone.Start(() => new App()))
-                {
-                    phone.WaitFor(() => phone.Screen != null);
-                    Assert.Empty(phone.Errors);
-                    return phone.Run(() => phone.App.MainPage);
-                }
+                    bed.Storage.Write("currentuser.txt", storedUser);
+                Phone phone = bed.Start();
+                phone.WaitFor(() => phone.Screen != null);
+                Assert.Empty(phone.Errors);
+                return phone.Run(() => phone.App.MainPage);
             }
         }
 

@@ -37,9 +37,13 @@ namespace App1.Host
 
         /// <summary>
         /// Turns the phone on and loads the application that create makes, on the main thread.
+        /// The setting MEETME_SERVER, when set, points the app at that event server.
         /// </summary>
         public static Phone Start(Func<Application> create)
         {
+            string server = Environment.GetEnvironmentVariable("MEETME_SERVER");
+            if (!string.IsNullOrEmpty(server))
+                Constants.MainURL = server.TrimEnd('/') + new Uri(Constants.MainURL).PathAndQuery;
             Current?.Dispose();
             var phone = Current = new Phone();
             Device.PlatformServices = new PlatformServices();

@@ -1,0 +1,41 @@
+using System;
+using System.Linq;
+using App1.Host;
+using EventServer;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace App1.Tests
+{
+    /// <summary>
+    /// One test's world: a fresh storage folder and a fresh event server on 127.0.0.1 that the
+    /// phone is pointed at.
+    /// </summary>
+    public class Bed : IDisposable
+    {
+        public Storage Storage { get; } = new Storage();
+        public WebApplication Server { get; }
+        public Store Store { get; }
+        public Phone Phone { get; private set; }
+
+        public Bed()
+        {
+            Server = EventServer.Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
+            Server.StartAsync().GetAwaiter().GetResult();
+            Store = Server.Services.GetRequiredService<Store>();
+            Environment.SetEnvironmentVariable("MEETME_SERVER", Server.Urls.First());
+        }
+
+        public Phone Start()
+        {
+            return Phone = Phone.Start(() => new App());
+        }
+
+        public void Dispose()
+        {
+            Phone?.Dispose();
+            Server.StopAsync().GetAwaiter().GetResult();
+            Storage.Dispose();
+        }
+    }
+}
