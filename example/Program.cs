@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using App1;
 using App1.Host;
 using Xamarin.Forms;
 

@@ -31,6 +31,18 @@ namespace App1.Tests
             return Phone = Phone.Start(() => new App());
         }
 
+        /// <summary>
+        /// Starts the app and signs in with the badge, up to the loaded Events page.
+        /// </summary>
+        public Phone SignIn(string badge)
+        {
+            Phone phone = Start();
+            phone.Scan(badge);
+            Xunit.Assert.Equal("Welcome", phone.NextAlert()?.Title);
+            Xunit.Assert.True(phone.WaitFor(() => phone.Text("Scan your self again") != null));
+            return phone;
+        }
+
         public void Dispose()
         {
             Phone?.Dispose();

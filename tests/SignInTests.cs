@@ -17,7 +17,9 @@ namespace App1.Tests
                 Assert.True(phone.WaitFor(() => phone.Screen is CustomScanPage));
                 Assert.True(phone.Scan("1001"));
 
-                Assert.Contains("Papadopoulou Maria", phone.WaitForAlert("Welcome").Message);
+                var welcome = phone.NextAlert();
+                Assert.Equal("Welcome", welcome.Title);
+                Assert.Contains("Papadopoulou Maria", welcome.Message);
                 Assert.True(phone.WaitFor(() => phone.Text("Athens Cardiology Congress") != null));
                 var tabs = Assert.IsType<NotInCongressTab>(phone.Run(() => ((NavigationPage)phone.App.MainPage).CurrentPage));
                 Assert.Equal(new[] { "Events", "List" }, tabs.Children.Select(p => p.Title));
@@ -27,6 +29,55 @@ namespace App1.Tests
                 SavedUser stored = JsonConvert.DeserializeObject<SavedUser>(bed.Storage.Read("currentuser.txt"));
                 Assert.Equal((1001L, "Papadopoulou Maria", true), (stored.id, stored.fname, stored.scanned));
                 Assert.Equal(6, stored.shareDictionary.Count(s => s.Value));
+            }
+        }
+
+        static Page Shown(Phone phone) => phone.Run(() => ((NavigationPage)phone.App.MainPage).CurrentPage);
+
+        static void ExpectAlert(Phone phone, string title, string text)
+        {
+            var alert = phone.NextAlert();
+            Assert.Equal(title, alert.Title);
+            Assert.Contains(text, alert.Message);
+        }
+
+        [Fact]
+        public void SignInErrorsAlertAndOfferTheirWayOut()
+        {
+            using (var bed = new Bed())
+            {
+                Phone phone = bed.Start();
+                phone.Answer(false);
+                Assert.True(phone.Scan("9999"));
+                ExpectAlert(phone, "Badge Error", "not registered");
+                Assert.True(phone.WaitFor(() => Shown(phone) is NotInCongressTab));
+
+                phone = bed.Start();
+                var first = Shown(phone);
+                phone.Answer(true);
+                Assert.True(phone.Scan("1003"));
+                ExpectAlert(phone, "Warning", "no active congress");
+                Assert.True(phone.WaitFor(() => Shown(phone) is CustomScanPage page && page != first));
+
+                var second = Shown(phone);
+                phone.Answer(true);
+                Assert.True(phone.WaitFor(() => phone.Screen == second) && phone.Scan("not-a-badge"));
+                ExpectAlert(phone, "Warning!", "not a valid badge");
+                Assert.True(phone.WaitFor(() => Shown(phone) is CustomScanPage page && page != second));
+
+                var third = Shown(phone);
+                bed.Server.Configuration["ClockOffsetMinutes"] = "10";
+                Assert.True(phone.WaitFor(() => phone.Screen == third) && phone.Scan("1001"));
+                ExpectAlert(phone, "Warning", "check your device date and time");
+                Assert.Same(third, Shown(phone));
+                Assert.False(bed.Storage.Exists("currentuser.txt"));
+
+                phone.Tap("Refresh");
+                Assert.True(phone.WaitFor(() => Shown(phone) is CustomScanPage page && page != third && phone.Screen == page));
+                bed.Server.StopAsync().GetAwaiter().GetResult();
+                Assert.True(phone.Scan("1001"));
+                ExpectAlert(phone, "Network error", "network connection");
+                Assert.Empty(phone.Errors);
             }
         }
     }

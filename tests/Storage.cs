@@ -23,6 +23,11 @@ namespace App1.Tests
             return File.ReadAllText(Path.Combine(Root, "RalbevoMeetMe", file));
         }
 
+        public bool Exists(string file)
+        {
+            return File.Exists(Path.Combine(Root, "RalbevoMeetMe", file));
+        }
+
         public void Write(string file, string text)
         {
             Directory.CreateDirectory(Path.Combine(Root, "RalbevoMeetMe"));

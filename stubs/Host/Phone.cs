@@ -23,6 +23,7 @@ namespace App1.Host
         readonly HashSet<Element> enabled = new HashSet<Element>();
         readonly List<AlertArguments> alerts = new List<AlertArguments>();
         readonly Queue<bool> answers = new Queue<bool>();
+        int taken;
         Page shown;
 
         public Application App { get; private set; }
@@ -89,11 +90,12 @@ namespace App1.Host
         /// </summary>
         public void Answer(params bool[] choices) => Run(() => { foreach (bool c in choices) answers.Enqueue(c); });
 
-        public AlertArguments WaitForAlert(string title, int milliseconds = 15000)
+        /// <summary>
+        /// Waits for the next alert not taken yet; null when none comes before the timeout.
+        /// </summary>
+        public AlertArguments NextAlert(int milliseconds = 15000)
         {
-            AlertArguments found = null;
-            WaitFor(() => (found = alerts.LastOrDefault(a => a.Title == title)) != null, milliseconds);
-            return found;
+            return WaitFor(() => alerts.Count > taken, milliseconds) ? Run(() => alerts[taken++]) : null;
         }
 
         void ShowAlert(Page sender, AlertArguments args)
