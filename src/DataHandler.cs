@@ -26,7 +26,7 @@ namespace App1
             User.Instance.lastname = "lastname";
             User.Instance.ocupation = "occupation";
             User.Instance.profession = "profession";
-            User.Instance.scientific_title = "scientific congname";
+            User.Instance.scientific_title = "scientific title";
             User.Instance.email = "email@email.com";
             User.Instance.phone = "6912 123456";
         

@@ -281,6 +281,7 @@ namespace App1
             footerGridLayout.Children.Add(footerlbl, 0, 1, 0, 1);
 			footerGridLayout.Children.Add(separator, 1, 2, 0, 1);
             footerGridLayout.Children.Add(helplbl, 2, 3, 0, 1);
+            mainLayout.Children.Add(footerGridLayout);
 
 		}
 
@@ -494,10 +495,10 @@ namespace App1
 						{
 							foreach (Contact con in selectedConts)
 							{
-                                // confAqcs is the list that was passed in for this section. Remove
-                                // compares by reference, so a selected contact that belongs to
-                                // another section's list is not removed from it here.
+                                // Each selected contact leaves this section's list and the whole
+                                // loaded list; Remove compares by reference.
                                 confAqcs.Remove(con);
+                                acquaintances.Remove(con);
                                 listLayout.IsVisible = false;
                                 sep.IsVisible = false;
 							}
@@ -519,9 +520,9 @@ namespace App1
                             selectedSeps.Clear();
 
 
-                            // The file is rewritten with the serialized contents of confAqcs after
-                            // the removal.
-                            string jsonContacts = JsonConvert.SerializeObject(confAqcs);
+                            // The file is rewritten with the whole loaded list, so the contacts
+                            // of the other events stay.
+                            string jsonContacts = JsonConvert.SerializeObject(acquaintances);
 							await PCLStorage(jsonContacts, "contacts.txt");
                         }
 					}
@@ -532,10 +533,11 @@ namespace App1
 						if (del)
 						{
 							confAqcs.Remove(c);
+                            acquaintances.Remove(c);
                             listLayout.IsVisible = false;
                             sep.IsVisible = false;
                             selectedConts.Clear();
-                            string jsonContacts = JsonConvert.SerializeObject(confAqcs);
+                            string jsonContacts = JsonConvert.SerializeObject(acquaintances);
                             await PCLStorage(jsonContacts, "contacts.txt");
                         }
 					}

@@ -165,7 +165,7 @@ namespace App1
             }
             else
             {
-                scientific_fieldLbl.Text = "No scientific congname available";
+                scientific_fieldLbl.Text = "No scientific title available";
             }
 
             emailS = new Switch();

@@ -43,10 +43,27 @@ namespace App1.Tests
             return phone;
         }
 
+        /// <summary>
+        /// Signs in, joins the event and waits for the tabs it opens.
+        /// </summary>
+        public Phone Join(string badge, string eventName)
+        {
+            Phone phone = SignIn(badge);
+            phone.Tap(eventName);
+            phone.Tap("Join event");
+            Xunit.Assert.True(phone.WaitFor(() => phone.Run(() => ((Xamarin.Forms.NavigationPage)phone.App.MainPage).CurrentPage) is FunctionTab));
+            return phone;
+        }
+
+        public void StopServer()
+        {
+            Server.StopAsync().GetAwaiter().GetResult();
+        }
+
         public void Dispose()
         {
             Phone?.Dispose();
-            Server.StopAsync().GetAwaiter().GetResult();
+            StopServer();
             Storage.Dispose();
         }
     }

@@ -78,7 +78,7 @@ namespace App1.Tests
                 phone.Tap("Scan your self again");
                 phone.NextAlert();
                 Assert.True(phone.WaitFor(() => phone.Screen is CustomScanPage));
-                bed.Server.StopAsync().GetAwaiter().GetResult();
+                bed.StopServer();
 
                 phone.Scan("not-a-badge");
                 Assert.Equal("Warning!", phone.NextAlert().Title);

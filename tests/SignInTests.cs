@@ -74,7 +74,7 @@ namespace App1.Tests
 
                 phone.Tap("Refresh");
                 Assert.True(phone.WaitFor(() => Shown(phone) is CustomScanPage page && page != third && phone.Screen == page));
-                bed.Server.StopAsync().GetAwaiter().GetResult();
+                bed.StopServer();
                 Assert.True(phone.Scan("1001"));
                 ExpectAlert(phone, "Network error", "network connection");
                 Assert.Empty(phone.Errors);

@@ -198,6 +198,8 @@ namespace App1.Host
 
         public void Type(Entry entry, string text) => Run(() => entry.Text = text);
 
+        public void Toggle(Switch toggle) => Run(() => toggle.IsToggled = !toggle.IsToggled);
+
         public void SelectTab(string title)
         {
             Run(() =>
