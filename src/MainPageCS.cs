@@ -9,7 +9,11 @@ namespace App1
 
 		public MainPageCS()
 		{
+            masterPage = new MasterPageCS();
             var loginPage = new NavigationPage(new LoginScreen());
+            Master = masterPage;
+            Detail = loginPage;
+            masterPage.ListView.ItemSelected += OnItemSelected;
 
 			if (Device.OS == TargetPlatform.Windows)
 			{

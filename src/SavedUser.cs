@@ -29,6 +29,7 @@ namespace App1
 
         public void dublicateCurrentUser()
         {
+            id = User.id;
             fname = User.Instance.fname;
             ocupation = User.Instance.ocupation;
             profession = User.Instance.profession;
