@@ -46,6 +46,7 @@ namespace App1
                 if (response.IsSuccessStatusCode)
                 {
                     string content = await response.Content.ReadAsStringAsync();
+                    venues = JsonConvert.DeserializeObject<List<Contact>>(content);
                 }
             }
             catch (Exception ex)
@@ -83,7 +84,7 @@ namespace App1
 
         public async Task DeleteTodoItemAsync(string id)
         {
-            var uri = new Uri(string.Format(Constants.MainURL, id));
+            var uri = new Uri(string.Format(Constants.MainURL + "deleteAcquaintance&id={0}", id));
             try
             {
                 var response = await client.DeleteAsync(uri);

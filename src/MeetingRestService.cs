@@ -47,6 +47,7 @@ namespace App1
                 if (response.IsSuccessStatusCode)
 				{ 
 					var content = await response.Content.ReadAsStringAsync();
+					venues = JsonConvert.DeserializeObject<List<Meeting>>(content);
                 }
                 
 			}
@@ -89,7 +90,7 @@ namespace App1
 
 		public async Task DeleteTodoItemAsync(string id)
 		{
-			var uri = new Uri(string.Format(Constants.MainURL, id));
+			var uri = new Uri(string.Format(Constants.MainURL + "deletemeeting&id={0}", id));
 
 			try
 			{
