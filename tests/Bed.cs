@@ -26,6 +26,20 @@ namespace App1.Tests
             Environment.SetEnvironmentVariable("MEETME_SERVER", Server.Urls.First());
         }
 
+        /// <summary>
+        /// A stored user as the badge sign-in leaves it, everything shared, no event joined.
+        /// </summary>
+        public const string SignedIn = "{\"id\":1001,\"fname\":\"Papadopoulou Maria\",\"scanned\":true,\"shareInfo\":\"111111\"," +
+            "\"shareDictionary\":{\"name\":true,\"email\":true,\"phone\":true,\"occupation\":true,\"profession\":true,\"scientific_field\":true}}";
+
+        /// <summary>
+        /// The page in the navigation page that is the app's main page.
+        /// </summary>
+        public static Xamarin.Forms.Page Shown(Phone phone)
+        {
+            return phone.Run(() => ((Xamarin.Forms.NavigationPage)phone.App.MainPage).CurrentPage);
+        }
+
         public Phone Start()
         {
             return Phone = Phone.Start(() => new App());
@@ -51,7 +65,7 @@ namespace App1.Tests
             Phone phone = SignIn(badge);
             phone.Tap(eventName);
             phone.Tap("Join event");
-            Xunit.Assert.True(phone.WaitFor(() => phone.Run(() => ((Xamarin.Forms.NavigationPage)phone.App.MainPage).CurrentPage) is FunctionTab));
+            Xunit.Assert.True(phone.WaitFor(() => Shown(phone) is FunctionTab));
             return phone;
         }
 

@@ -8,9 +8,7 @@ namespace App1.Tests
 {
     public class EventSelectionTests
     {
-        static Page Shown(Phone phone) => phone.Run(() => ((NavigationPage)phone.App.MainPage).CurrentPage);
-
-        static string[] Tabs(Phone phone) => phone.Run(() => ((TabbedPage)Shown(phone)).Children.Select(p => p.GetType().Name).ToArray());
+        static string[] Tabs(Phone phone) => phone.Run(() => ((TabbedPage)Bed.Shown(phone)).Children.Select(p => p.GetType().Name).ToArray());
 
         [Fact]
         public void NoBadgeRouteShowsMeAndListAndScansAgain()
@@ -26,7 +24,7 @@ namespace App1.Tests
                 phone.Answer(false);
                 phone.Tap("I don't have a bagde. \nWhat can I do?");
                 Assert.Equal("Tip!", phone.NextAlert().Title);
-                Assert.True(phone.WaitFor(() => Shown(phone) is FunctionTab));
+                Assert.True(phone.WaitFor(() => Bed.Shown(phone) is FunctionTab));
                 Assert.Equal(new[] { "SharingInfoNoCongress", "ListPage" }, Tabs(phone));
 
                 phone.Answer(true);
@@ -52,7 +50,7 @@ namespace App1.Tests
 
                 phone.Tap("Thessaloniki Life Sciences Forum");
                 phone.Tap("Join event");
-                Assert.True(phone.WaitFor(() => Shown(phone) is FunctionTab));
+                Assert.True(phone.WaitFor(() => Bed.Shown(phone) is FunctionTab));
                 Assert.Equal(new[] { "SharingInfoPage", "ListPage" }, Tabs(phone));
                 SavedUser stored = JsonConvert.DeserializeObject<SavedUser>(bed.Storage.Read("currentuser.txt"));
                 Assert.Equal(new[] { 11 }, stored.myActiveConfs.Select(c => c.congressid));
@@ -63,7 +61,7 @@ namespace App1.Tests
                 Phone phone = bed.SignIn("1002");
                 phone.Tap("Athens Cardiology Congress");
                 phone.Tap("Join event");
-                Assert.True(phone.WaitFor(() => Shown(phone) is FunctionTab));
+                Assert.True(phone.WaitFor(() => Bed.Shown(phone) is FunctionTab));
                 Assert.Equal(new[] { "MeetPage", "SharingInfoPage", "ListPage" }, Tabs(phone));
             }
         }

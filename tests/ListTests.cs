@@ -14,8 +14,7 @@ namespace App1.Tests
             dh.AddConfIfNotExists(12, "Thessaloniki Life Sciences Forum", dh.GetMyConferences()).Wait();
             foreach (var (id, name, conf) in new[] { (1001, "Papadopoulou Maria", 11), (1002, "Georgiou Nikos", 11), (1003, "Ioannou Eleni", 12), (1004, "Dimitriou Petros", 12) })
                 dh.AddContactIfNotExist(conf, new Contact(id) { fname = name }, dh.GetMyAcquaintances()).Wait();
-            bed.Storage.Write("currentuser.txt", "{\"id\":1001,\"fname\":\"Papadopoulou Maria\",\"scanned\":true,\"shareInfo\":\"111111\"," +
-                "\"shareDictionary\":{\"name\":true,\"email\":true,\"phone\":true,\"occupation\":true,\"profession\":true,\"scientific_field\":true}}");
+            bed.Storage.Write("currentuser.txt", Bed.SignedIn);
             Phone phone = bed.Start();
             phone.SelectTab("List");
             Assert.True(phone.WaitFor(() => phone.Text("Ioannou Eleni") != null));

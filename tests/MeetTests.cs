@@ -41,8 +41,7 @@ namespace App1.Tests
         {
             using (var bed = new Bed())
             {
-                bed.Storage.Write("currentuser.txt", "{\"id\":1002,\"fname\":\"Georgiou Nikos\",\"scanned\":true,\"shareInfo\":\"111111\"," +
-                    "\"shareDictionary\":{\"name\":true,\"email\":true,\"phone\":true,\"occupation\":true,\"profession\":true,\"scientific_field\":true}}");
+                bed.Storage.Write("currentuser.txt", Bed.SignedIn);
                 Phone phone = bed.Start();
                 Assert.True(phone.WaitFor(() => phone.Screen is MeetPage) && phone.Scan("1001"));
                 Assert.Contains("only during a congress", phone.NextAlert().Message);

@@ -12,8 +12,6 @@ namespace App1.Tests
 {
     public class SharingTests
     {
-        static Page Shown(Phone phone) => phone.Run(() => ((NavigationPage)phone.App.MainPage).CurrentPage);
-
         [Fact]
         public void SharingChoicesReachTheServerAndThoseWhoMeet()
         {
@@ -34,7 +32,7 @@ namespace App1.Tests
                 View email = phone.Text("Email: (maria.papadopoulou@example.org)");
                 phone.Toggle(phone.Find<Switch>(s => Grid.GetRow(s) == Grid.GetRow(email)));
                 phone.Tap("Start meeting people");
-                Assert.True(phone.WaitFor(() => Shown(phone) is FunctionTab tabs && tabs.Children.Count == 3));
+                Assert.True(phone.WaitFor(() => Bed.Shown(phone) is FunctionTab tabs && tabs.Children.Count == 3));
                 Assert.Equal("111101", JsonConvert.DeserializeObject<SavedUser>(bed.Storage.Read("currentuser.txt")).shareInfo);
                 Assert.Equal("111101", bed.Store.Find("1001").mask);
 
@@ -55,12 +53,12 @@ namespace App1.Tests
             using (var bed = new Bed())
             {
                 Phone phone = bed.Join("1002", "Athens Cardiology Congress");
-                var first = Shown(phone);
+                var first = Bed.Shown(phone);
                 phone.SelectTab("Me");
                 Assert.True(phone.WaitFor(() => phone.Screen is SharingInfoPage));
                 Assert.Null(phone.Find<Switch>());
                 phone.Tap("Start meeting people");
-                Assert.True(phone.WaitFor(() => Shown(phone) is FunctionTab tabs && tabs != first));
+                Assert.True(phone.WaitFor(() => Bed.Shown(phone) is FunctionTab tabs && tabs != first));
                 Assert.Equal("111111", bed.Store.Find("1002").mask);
 
                 phone.SelectTab("Me");

@@ -21,7 +21,7 @@ namespace App1.Tests
                 Assert.Equal("Welcome", welcome.Title);
                 Assert.Contains("Papadopoulou Maria", welcome.Message);
                 Assert.True(phone.WaitFor(() => phone.Text("Athens Cardiology Congress") != null));
-                var tabs = Assert.IsType<NotInCongressTab>(phone.Run(() => ((NavigationPage)phone.App.MainPage).CurrentPage));
+                var tabs = Assert.IsType<NotInCongressTab>(Bed.Shown(phone));
                 Assert.Equal(new[] { "Events", "List" }, tabs.Children.Select(p => p.Title));
                 Assert.NotNull(phone.Text("Thessaloniki Life Sciences Forum"));
                 Assert.Null(phone.Text("Patras Nursing Days"));
@@ -31,8 +31,6 @@ namespace App1.Tests
                 Assert.Equal(6, stored.shareDictionary.Count(s => s.Value));
             }
         }
-
-        static Page Shown(Phone phone) => phone.Run(() => ((NavigationPage)phone.App.MainPage).CurrentPage);
 
         static void ExpectAlert(Phone phone, string title, string text)
         {
@@ -50,30 +48,30 @@ namespace App1.Tests
                 phone.Answer(false);
                 Assert.True(phone.Scan("9999"));
                 ExpectAlert(phone, "Badge Error", "not registered");
-                Assert.True(phone.WaitFor(() => Shown(phone) is NotInCongressTab));
+                Assert.True(phone.WaitFor(() => Bed.Shown(phone) is NotInCongressTab));
 
                 phone = bed.Start();
-                var first = Shown(phone);
+                var first = Bed.Shown(phone);
                 phone.Answer(true);
                 Assert.True(phone.Scan("1003"));
                 ExpectAlert(phone, "Warning", "no active congress");
-                Assert.True(phone.WaitFor(() => Shown(phone) is CustomScanPage page && page != first));
+                Assert.True(phone.WaitFor(() => Bed.Shown(phone) is CustomScanPage page && page != first));
 
-                var second = Shown(phone);
+                var second = Bed.Shown(phone);
                 phone.Answer(true);
                 Assert.True(phone.WaitFor(() => phone.Screen == second) && phone.Scan("not-a-badge"));
                 ExpectAlert(phone, "Warning!", "not a valid badge");
-                Assert.True(phone.WaitFor(() => Shown(phone) is CustomScanPage page && page != second));
+                Assert.True(phone.WaitFor(() => Bed.Shown(phone) is CustomScanPage page && page != second));
 
-                var third = Shown(phone);
+                var third = Bed.Shown(phone);
                 bed.Server.Configuration["ClockOffsetMinutes"] = "10";
                 Assert.True(phone.WaitFor(() => phone.Screen == third) && phone.Scan("1001"));
                 ExpectAlert(phone, "Warning", "check your device date and time");
-                Assert.Same(third, Shown(phone));
+                Assert.Same(third, Bed.Shown(phone));
                 Assert.False(bed.Storage.Exists("currentuser.txt"));
 
                 phone.Tap("Refresh");
-                Assert.True(phone.WaitFor(() => Shown(phone) is CustomScanPage page && page != third && phone.Screen == page));
+                Assert.True(phone.WaitFor(() => Bed.Shown(phone) is CustomScanPage page && page != third && phone.Screen == page));
                 bed.StopServer();
                 Assert.True(phone.Scan("1001"));
                 ExpectAlert(phone, "Network error", "network connection");

@@ -7,9 +7,6 @@ namespace App1.Tests
 {
     public class StartTests
     {
-        const string SignedIn = "{\"id\":1001,\"fname\":\"Papadopoulou Maria\",\"scanned\":true,\"shareInfo\":\"111111\"," +
-            "\"shareDictionary\":{\"name\":true,\"email\":true,\"phone\":true,\"occupation\":true,\"profession\":true,\"scientific_field\":true}}";
-
         static Page StartWith(string storedUser)
         {
             using (var bed = new Bed())
@@ -29,12 +26,12 @@ namespace App1.Tests
             var none = Assert.IsType<NavigationPage>(StartWith(null));
             Assert.IsType<CustomScanPage>(none.CurrentPage);
 
-            var signedIn = Assert.IsType<NavigationPage>(StartWith(SignedIn));
+            var signedIn = Assert.IsType<NavigationPage>(StartWith(Bed.SignedIn));
             var tabs = Assert.IsType<FunctionTab>(signedIn.CurrentPage);
             Assert.Equal(new[] { "Meet", "Me", "List" }, tabs.Children.Select(p => p.Title));
             Assert.IsType<MeetPage>(tabs.CurrentPage);
 
-            var notScanned = Assert.IsType<NavigationPage>(StartWith(SignedIn.Replace("\"scanned\":true", "\"scanned\":false")));
+            var notScanned = Assert.IsType<NavigationPage>(StartWith(Bed.SignedIn.Replace("\"scanned\":true", "\"scanned\":false")));
             Assert.IsType<CustomScanPage>(notScanned.CurrentPage);
         }
     }
