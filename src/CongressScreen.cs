@@ -300,9 +300,9 @@ namespace App1
 
                     String tokenString = String.Format("getcongresses" + "&token={0}", encoded);
                     Uri uri = new Uri(Constants.MainURL + tokenString);
-                    // .Result blocks the calling thread until the response arrives. Any exception,
+                    // Awaited, so the UI thread is free while the request runs. Any exception,
                     // including a network failure, goes to the catch below and shows the warning.
-                    HttpResponseMessage getResult = client.GetAsync(uri).Result;
+                    HttpResponseMessage getResult = await client.GetAsync(uri);
 
                     // A non-success status adds nothing and shows no warning, so the page falls
                     // through to the "not registered" message.

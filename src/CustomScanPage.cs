@@ -119,8 +119,7 @@ namespace App1
 									User.id = Convert.ToInt64(scanResult);
 									// Convert.ToInt64 throws FormatException for a non-numeric
 									// barcode and OverflowException for digits beyond the long
-									// range; the FormatException catch below handles only the
-									// first.
+									// range; the catch below handles both.
 									userid = Convert.ToInt64(scanResult);
 									client.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", "Mozilla/5.0 (Windows NT 6.1; WOW64; rv:10.0) Gecko/20100101 Firefox/10.0");
 
@@ -179,9 +178,12 @@ namespace App1
 
 									} else if (resultContent.Equals("token expired!") ||resultContent.Equals("token expired!\r\n")){
 
-										// This branch does not reset the pin or restart scanning,
-										// so the page stays idle until Refresh is tapped.
+										// The pin is reset and scanning restarted, so the badge can
+										// be scanned again as the alert asks.
 										await DisplayAlert ("Warning", "There was a error in the communication with the server.\nPlease check your device date and time and try to scan your badge again.", "OK");
+										User.Instance.validationPin = "0";
+										zxing.IsAnalyzing = true;
+										zxing.IsScanning = true;
 
 									} else {
 
@@ -232,8 +234,8 @@ namespace App1
 									}
 								}
 
-								// catch when QR code barcode is not a NUMBER
-								catch (FormatException ex)
+								// catch when QR code barcode is not a NUMBER, or too long for one
+								catch (Exception ex) when (ex is FormatException || ex is OverflowException)
 								{
 									var res = await DisplayAlert("Warning!", "This is not a valid badge. \n\nPlease scan the correct badge or contact our secretary for more information.", "Rescan", "View List");
 
@@ -260,6 +262,10 @@ namespace App1
 
 							await DisplayAlert("Network error", "Please check your network connection and try again", "OK");
 
+							// Scanning again is how the user tries again.
+							User.Instance.validationPin = "0";
+							zxing.IsAnalyzing = true;
+							zxing.IsScanning = true;
 						}
 					}
 				});

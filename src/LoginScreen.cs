@@ -55,11 +55,13 @@ namespace App1
 
             await Navigation.PushAsync(scanPage);
             scanPage.OnScanResult += (result) => {
-         
+                // Results that arrive before scanning has stopped are dropped.
+                if (!scanPage.IsScanning)
+                    return;
                 scanPage.IsScanning = false;
                 Device.BeginInvokeOnMainThread(async () => {
                     await Navigation.PopAsync();
-                    SaveUser();
+                    await SaveUser();
                     guideLbl.Text = "Welcome";
                 });
             };

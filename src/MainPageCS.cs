@@ -24,7 +24,7 @@ namespace App1
 		void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
 		{
 			var item = e.SelectedItem as MasterPageItem;
-			if (item != null)
+			if (item != null && item.TargetType != null)
 			{
 				Detail = new NavigationPage((Page)Activator.CreateInstance(item.TargetType));
 				masterPage.ListView.SelectedItem = null;

@@ -68,6 +68,8 @@ namespace App1.Tests
                 Assert.True(phone.WaitFor(() => phone.Screen == third) && phone.Scan("1001"));
                 ExpectAlert(phone, "Warning", "check your device date and time");
                 Assert.Same(third, Bed.Shown(phone));
+                Assert.True(phone.WaitFor(() => phone.Scan("1001")));
+                ExpectAlert(phone, "Warning", "check your device date and time");
                 Assert.False(bed.Storage.Exists("currentuser.txt"));
 
                 phone.Tap("Refresh");
