@@ -18,6 +18,9 @@ namespace App1
 
             // Assumes the binding context is a Contact; any other type throws on this cast.
             var item = (Contact)BindingContext;
+            // A cleared or recycled cell has no contact.
+            if (item == null)
+                return;
             int heightDetermination = 0;
             if (item.email != null && item.email.Length > 0)
                 heightDetermination++;

@@ -82,11 +82,15 @@ namespace App1
             // works if the carousel was shown with PushModalAsync. If it is pushed onto a normal
             // NavigationPage instead, the tap will try to close whatever modal sits underneath, or
             // find nothing to close.
+            bool closing = false;
             tap.Tapped += async (s, e) =>
             {
                 // Awaiting the pop keeps this async lambda from finishing before the modal is
-                // removed. A second tap during the animation can still start another pop, because
-                // nothing here blocks repeated taps.
+                // removed. A second tap during the animation is ignored, so it cannot pop the page
+                // beneath.
+                if (closing)
+                    return;
+                closing = true;
                 await Navigation.PopModalAsync();
             };
 

@@ -499,8 +499,11 @@ namespace App1
                                 // loaded list; Remove compares by reference.
                                 confAqcs.Remove(con);
                                 acquaintances.Remove(con);
-                                listLayout.IsVisible = false;
-                                sep.IsVisible = false;
+                                if (con == c)
+                                {
+                                    listLayout.IsVisible = false;
+                                    sep.IsVisible = false;
+                                }
 							}
                             // Rows are hidden rather than removed from the layout. They come back
                             // only through the rebuild in OnAppearing.
@@ -537,6 +540,8 @@ namespace App1
                             listLayout.IsVisible = false;
                             sep.IsVisible = false;
                             selectedConts.Clear();
+                            selectedLayouts.Clear();
+                            selectedSeps.Clear();
                             string jsonContacts = JsonConvert.SerializeObject(acquaintances);
                             await PCLStorage(jsonContacts, "contacts.txt");
                         }
@@ -674,7 +679,7 @@ namespace App1
                             // value to compare with. This also changes the text the label shows.
                             emailLbl.Text = string.Empty;
                         }
-                        Contact con = confAcqs.Find(co => co.email != null && co.email.Equals(emailLbl.Text));
+                        Contact con = confAcqs.Find(co => !string.IsNullOrEmpty(co.email) && co.email.Equals(emailLbl.Text));
                         if (con == null)
                         {
                             if (firstNameLabel.Text == null)
@@ -688,7 +693,7 @@ namespace App1
                                 {
                                     phoneLbl.Text = string.Empty;
                                 }
-                                Contact contct = confAcqs.Find(co => co.phone != null && co.phone.Equals(phoneLbl.Text));
+                                Contact contct = confAcqs.Find(co => !string.IsNullOrEmpty(co.phone) && co.phone.Equals(phoneLbl.Text));
                                 if (contct == null)
                                 {
                                     // Shown only when none of the three keys matches a contact in

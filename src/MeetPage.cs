@@ -104,6 +104,8 @@ namespace App1
                                 if (resultContent.Equals("token expired!") || resultContent.Equals("token expired!\r\n"))
                                 {
                                     await DisplayAlert("Warning", "There was a error in the communication with the server.\nPlease check your device date and time and try to scan your badge again.", "OK");
+                                    zxing.IsScanning = true;
+                                    zxing.IsAnalyzing = true;
                                 }
                                 else
                                 {
@@ -124,15 +126,15 @@ namespace App1
                                         string toSend2 = su.id + "," + DateTime.UtcNow.ToString("s");
 
 
-                                        string enc2 = DependencyService.Get<EncryptionInterface>().Encrypt(toSend, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
-                                        string encoded2 = WebUtility.UrlEncode(enc);
+                                        string enc2 = DependencyService.Get<EncryptionInterface>().Encrypt(toSend2, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
+                                        string encoded2 = WebUtility.UrlEncode(enc2);
 
-                                        string tokenString2 = String.Format("getuser&token={0}&mid={1}&cid={2}", encoded, WebUtility.UrlEncode(scanResult), cidd);
+                                        string tokenString2 = String.Format("getuser&token={0}&mid={1}&cid={2}", encoded2, WebUtility.UrlEncode(scanResult), cidd);
 
                                         Uri uri2 = new Uri(Constants.MainURL + tokenString2);
 
 
-                                        HttpResponseMessage getResult2 = client.GetAsync(uri2).Result;
+                                        HttpResponseMessage getResult2 = await client.GetAsync(uri2);
                                         Contact newContact = null;
 
                                         if (getResult2.IsSuccessStatusCode)
@@ -192,6 +194,8 @@ namespace App1
                                     else
                                     {
                                         await DisplayAlert("Warning", "You can use our app only during a congress.\nYou are not registered in any active congress right now", "OK");
+                                        zxing.IsScanning = true;
+                                        zxing.IsAnalyzing = true;
                                     }
 
 

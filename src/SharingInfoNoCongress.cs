@@ -231,12 +231,17 @@ namespace App1
 
 							var tokenString = string.Format ("prefs&token={0}&info={1}", encoded, su.shareInfo);
 							HttpResponseMessage postResult = await client.PostAsync(Constants.MainURL+tokenString, null);
-
-							while (postResult.Equals("error")) 
+							// The reply text tells whether the server stored the preferences.
+							string reply = await postResult.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
+							while (reply.Equals("error")) 
 							{
 								postResult = await client.PostAsync (Constants.MainURL + tokenString, null);
+								reply = await postResult.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
 							}	
-							SaveUser ();
+							if (reply.Equals("token expired!") || reply.Equals("token expired!\r\n"))
+								await DisplayAlert("Warning", "There was a error in the communication with the server.\nPlease check your device date and time and try again.", "OK");
+							else
+								SaveUser ();
 						}
 					}
 					catch 
@@ -321,7 +326,7 @@ namespace App1
 
 		}
 
-		protected override void OnAppearing()
+		protected override async void OnAppearing()
 		{
 			base.OnAppearing();
 			string saveduser = GetSavedUser("RalbevoMeetMe/currentuser.txt");
@@ -340,11 +345,11 @@ namespace App1
 
 					var tokenString = string.Format("getuser&token={0}&mid={1}", encoded, su.id);
 					Uri uri = new Uri(Constants.MainURL + tokenString);
-					HttpResponseMessage response = client.GetAsync(uri).Result;
+					HttpResponseMessage response = await client.GetAsync(uri);
 					Contact updatedMe = null;
 					if (response.IsSuccessStatusCode)
 					{
-						string responseBody = response.Content.ReadAsStringAsync().Result;
+						string responseBody = await response.Content.ReadAsStringAsync();
 						updatedMe = JsonConvert.DeserializeObject<Contact>(responseBody);
 
 						nameLbl.Text = su.fname;

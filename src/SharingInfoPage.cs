@@ -438,11 +438,17 @@ namespace App1
                             string encoded = System.Net.WebUtility.UrlEncode(encryptedString_toGenerateToken);
                             string tokenString = string.Format("prefs" + "&token={0}&info={1}", encoded, su.shareInfo);
                             var postResult = await client.PostAsync(Constants.MainURL + tokenString, null);
-                            while (postResult.Equals("error"))
+                            // The reply text tells whether the server stored the preferences.
+                            string reply = await postResult.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
+                            while (reply.Equals("error"))
                             {
                                 postResult = await client.PostAsync(Constants.MainURL + tokenString, null);
+                                reply = await postResult.EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                             }
-                            SaveUser();
+                            if (reply.Equals("token expired!") || reply.Equals("token expired!\r\n"))
+                                await DisplayAlert("Warning", "There was a error in the communication with the server.\nPlease check your device date and time and try again.", "OK");
+                            else
+                                SaveUser();
 
                         }
                     }
@@ -552,7 +558,11 @@ namespace App1
             //UPDATE THE USER
 
             string savedUserStr = GetSavedUser ("RalbevoMeetMe/currentuser.txt");
+            var shareDictionary = su.shareDictionary;
             su = JsonConvert.DeserializeObject<SavedUser> (savedUserStr);
+            // The share choices on screen stay; only "Start meeting people" stores them.
+            su.shareDictionary = shareDictionary;
+            su.shareInfo = new string(sharing);
 
 
 
@@ -583,11 +593,11 @@ namespace App1
                         var content = await getResult.Content.ReadAsStringAsync();
                         newContact = JsonConvert.DeserializeObject<Contact>(content);
                         nameLbl.Text = su.fname;
-                        emailLbl.Text = "Email: (" + su.email + ")";
-                        phoneLbl.Text = "Phone: (" + su.phone + ")";
-                        occupationLbl.Text = "Occupation: (" + su.ocupation + ")";
-                        professionLbl.Text = "Profession: (" + su.profession + ")";
-                        scientific_fieldLbl.Text = "Scientific title: (" + su.scientific_title + ")";
+                        emailLbl.Text = su.email != null ? "Email: (" + su.email + ")" : "No email available";
+                        phoneLbl.Text = su.phone != null ? "Phone: (" + su.phone + ")" : "No phone number available";
+                        occupationLbl.Text = su.ocupation != null ? "Occupation: (" + su.ocupation + ")" : "No occupation available";
+                        professionLbl.Text = su.profession != null ? "Profession: (" + su.profession + ")" : "No profession available";
+                        scientific_fieldLbl.Text = su.scientific_title != null ? "Scientific title: (" + su.scientific_title + ")" : "No scientific title available";
                     
 
                     }

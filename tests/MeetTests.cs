@@ -45,6 +45,8 @@ namespace App1.Tests
                 Phone phone = bed.Start();
                 Assert.True(phone.WaitFor(() => phone.Screen is MeetPage) && phone.Scan("1001"));
                 Assert.Contains("only during a congress", phone.NextAlert().Message);
+                Assert.True(phone.WaitFor(() => phone.Scan("1001")));
+                Assert.Contains("only during a congress", phone.NextAlert().Message);
                 bed.Storage.Dispose();
 
                 phone = bed.Join("1002", "Athens Cardiology Congress");
@@ -52,6 +54,8 @@ namespace App1.Tests
                 Assert.Contains("not able to find this contact", phone.NextAlert().Message);
 
                 bed.Server.Configuration["ClockOffsetMinutes"] = "-10";
+                Assert.True(phone.WaitFor(() => phone.Scan("1001")));
+                Assert.Contains("check your device date and time", phone.NextAlert().Message);
                 Assert.True(phone.WaitFor(() => phone.Scan("1001")));
                 Assert.Contains("check your device date and time", phone.NextAlert().Message);
 

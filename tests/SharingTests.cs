@@ -31,6 +31,16 @@ namespace App1.Tests
 
                 View email = phone.Text("Email: (maria.papadopoulou@example.org)");
                 phone.Toggle(phone.Find<Switch>(s => Grid.GetRow(s) == Grid.GetRow(email)));
+                phone.Tap("HELP");
+                Assert.True(phone.WaitFor(() => phone.Screen.Parent is CarouselPage));
+                phone.Tap(phone.Find<Image>(i => i.GestureRecognizers.Count > 0));
+                Assert.True(phone.WaitFor(() => phone.Screen is SharingInfoPage));
+                bed.Server.Configuration["ClockOffsetMinutes"] = "10";
+                phone.Tap("Start meeting people");
+                Assert.Contains("check your device date and time", phone.NextAlert().Message);
+                Assert.Equal("111111", bed.Store.Find("1001").mask);
+                Assert.IsType<SharingInfoPage>(phone.Screen);
+                bed.Server.Configuration["ClockOffsetMinutes"] = "0";
                 phone.Tap("Start meeting people");
                 Assert.True(phone.WaitFor(() => Bed.Shown(phone) is FunctionTab tabs && tabs.Children.Count == 3));
                 Assert.Equal("111101", JsonConvert.DeserializeObject<SavedUser>(bed.Storage.Read("currentuser.txt")).shareInfo);
@@ -44,6 +54,19 @@ namespace App1.Tests
                     Contact met = new DataHandler().GetMyAcquaintances().Single();
                     Assert.Equal(("Papadopoulou Maria", null), (met.fname, met.email));
                 }
+            }
+        }
+
+        [Fact]
+        public void MissingDetailsOfTheStoredUserSayNoneAvailable()
+        {
+            using (var bed = new Bed())
+            {
+                bed.Storage.Write("currentuser.txt", Bed.SignedIn.Replace("\"scanned\":true", "\"scanned\":true,\"crmcontact\":true"));
+                Phone phone = bed.Start();
+                phone.SelectTab("Me");
+                Assert.True(phone.WaitFor(() => phone.Text("No email available") != null));
+                Assert.False(phone.WaitFor(() => phone.Text("No email available") == null, 2000));
             }
         }
 
