@@ -42,7 +42,7 @@ namespace App1
             var uri = new Uri(urlToSend);
             try
             {
-                HttpResponseMessage response = client.GetAsync(uri).Result;
+                HttpResponseMessage response = await client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
                 {
                     string content = await response.Content.ReadAsStringAsync();
@@ -52,6 +52,7 @@ namespace App1
             catch (Exception ex)
             {
                 Debug.WriteLine("JSON tried exception");
+                throw;
             }
 
             return venues;
@@ -79,6 +80,7 @@ namespace App1
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -95,6 +97,7 @@ namespace App1
 
             catch (Exception ex)
             {
+                throw;
             }
         }
     }

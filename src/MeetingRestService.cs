@@ -43,7 +43,7 @@ namespace App1
 
             try
             {
-                var response = client.GetAsync(uri).Result;
+                var response = await client.GetAsync(uri);
                 if (response.IsSuccessStatusCode)
 				{ 
 					var content = await response.Content.ReadAsStringAsync();
@@ -54,6 +54,7 @@ namespace App1
 			catch (Exception ex)
 			{
                 Debug.WriteLine("JSON tried exception");
+                throw;
             }
 
 			return venues;
@@ -85,6 +86,7 @@ namespace App1
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -100,7 +102,7 @@ namespace App1
 				{}
 			}
 			catch (Exception ex)
-			{}
+			{ throw; }
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using App1.Host;
 using Xunit;
@@ -24,6 +25,9 @@ namespace App1.Tests
 
                 await meetings.DeleteTaskAsync(listed[1]);
                 Assert.Equal(new[] { 1001L }, (await meetings.GetTasksAsync()).Select(m => m.secondUserId));
+
+                bed.StopServer();
+                await Assert.ThrowsAsync<HttpRequestException>(() => meetings.SaveTaskAsync(new Meeting(11, 1003), 1003));
             }
         }
 
