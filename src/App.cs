@@ -21,8 +21,8 @@ namespace App1
                 string jsonUser = PCLRead("RalbevoMeetMe/currentuser.txt");
                 // Empty or whitespace text deserializes to null here, which the next check routes
                 // to the scanner.
-                SavedUser nu = JsonConvert.DeserializeObject<SavedUser>(jsonUser);
-                if (nu == null)
+                SavedUser savedUser = JsonConvert.DeserializeObject<SavedUser>(jsonUser);
+                if (savedUser == null)
                 {
                     MainPage = new NavigationPage(new CustomScanPage()) { BarBackgroundColor = Color.FromHex(Constants.MainBackground) };
                     return;
@@ -30,7 +30,7 @@ namespace App1
                 else
                 {
                     // Only a user stored with scanned set skips straight to the function tabs.
-                    if (!nu.scanned)
+                    if (!savedUser.scanned)
                     {
                         MainPage = new NavigationPage(new CustomScanPage()) { BarBackgroundColor = Color.FromHex(Constants.MainBackground) };
                         return;

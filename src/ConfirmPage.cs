@@ -21,10 +21,9 @@ namespace App1
             Title = "Confirmation";
             BackgroundColor = Color.FromHex(Constants.MainBackground);
 
-            // Reads the whole stored user JSON, not only a pin; an empty result deserializes to
-            // null and the name lookup below throws.
-            string savedPin = GetSavedPin("RalbevoMeetMe/currentuser.txt");
-            su = JsonConvert.DeserializeObject<SavedUser>(savedPin);
+            // An empty result deserializes to null and the name lookup below throws.
+            string savedUserStr = GetSavedUser("RalbevoMeetMe/currentuser.txt");
+            su = JsonConvert.DeserializeObject<SavedUser>(savedUserStr);
 
             StackLayout stackLayout = new StackLayout()
             {
@@ -140,7 +139,7 @@ namespace App1
         /// <summary>
         /// Same blocking read as App.PCLRead; any failure yields an empty string.
         /// </summary>
-        private string GetSavedPin(string filename)
+        private string GetSavedUser(string filename)
         {
             IFolder rootFolder = FileSystem.Current.LocalStorage;
             try

@@ -34,8 +34,8 @@ namespace App1
             Formatter.LabelFormater(guideLbl, true, "Large");
             guideLbl.TextColor = Color.FromHex(Constants.MainLetterColor);
 
-            string fff = GetSavedPin("RalbevoMeetMe/currentuser.txt");
-            SavedUser su = JsonConvert.DeserializeObject<SavedUser>(fff);
+            string savedUserStr = GetSavedUser("RalbevoMeetMe/currentuser.txt");
+            SavedUser su = JsonConvert.DeserializeObject<SavedUser>(savedUserStr);
 
             pinEntry = new Entry();
             pinEntry.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -62,10 +62,10 @@ namespace App1
                         
                         client.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", "Mozilla/5.0 (Windows NT 6.1; WOW64; rv:10.0) Gecko/20100101 Firefox/10.0");
                         string toSend = su.id + "," + su.validationPin + "," + DateTime.UtcNow.ToString("s");
-                        string st = DependencyService.Get<EncryptionInterface>().Encrypt(toSend, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
+                        string encryptedToken = DependencyService.Get<EncryptionInterface>().Encrypt(toSend, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
 
-                        FormUrlEncodedContent content = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("token", st) });
-                        var encoded = WebUtility.UrlEncode(st);
+                        FormUrlEncodedContent content = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("token", encryptedToken) });
+                        var encoded = WebUtility.UrlEncode(encryptedToken);
                         string tokenString = string.Format("login&token={0}", encoded);
                         HttpResponseMessage postResult = await client.PostAsync(Constants.MainURL + tokenString, null);
                         string resultContent = await postResult.Content.ReadAsStringAsync();
@@ -97,15 +97,15 @@ namespace App1
 
             var tapGestureRecognizer2 = new TapGestureRecognizer();
             tapGestureRecognizer2.Tapped += (s, e) => {
-                string kkk = GetSavedPin("RalbevoMeetMe/currentuser.txt");
-                SavedUser sur = JsonConvert.DeserializeObject<SavedUser>(kkk);
+                string latestUserStr = GetSavedUser("RalbevoMeetMe/currentuser.txt");
+                SavedUser sur = JsonConvert.DeserializeObject<SavedUser>(latestUserStr);
 
-                string q = su.validationPin.ToString();
+                string savedPin = su.validationPin.ToString();
 
-                if (Check_Pin(pinEntry.Text,q))
+                if (Check_Pin(pinEntry.Text,savedPin))
                 {
                     DataHandler dh = new DataHandler();
-                    sur.validationPin = q;
+                    sur.validationPin = savedPin;
                     SaveUser(sur);
                 } 
                 else
@@ -152,7 +152,7 @@ namespace App1
                 return false;
         }
 
-        private string GetSavedPin(string filename)
+        private string GetSavedUser(string filename)
         {
             IFolder folder = FileSystem.Current.LocalStorage;
             try
