@@ -7,8 +7,8 @@ namespace App1
     {
         Task<List<Contact>> RefreshDataAsync(int id, int meetid, string pin);
 
-        Task SaveTodoItemAsync(Contact item);
+        Task SaveAcquaintanceAsync(Contact item);
 
-        Task DeleteTodoItemAsync(string id);
+        Task DeleteAcquaintanceAsync(string id);
     }
 }

@@ -17,20 +17,20 @@ namespace App1
             Debug.WriteLine("JSON tried 1");
         }
 
-        public Task<List<Contact>> GetTasksAsync(int id,int meetid,string pin)
+        public Task<List<Contact>> GetAcquaintancesAsync(int id,int meetid,string pin)
         {
             Debug.WriteLine("JSON tried 2");
             return restService.RefreshDataAsync(id,meetid,pin);
         }
 
-        public Task SaveTaskAsync(Contact item)
+        public Task SaveAcquaintanceAsync(Contact item)
         {
-            return restService.SaveTodoItemAsync(item);
+            return restService.SaveAcquaintanceAsync(item);
         }
 
-        public Task DeleteTaskAsync(Contact item)
+        public Task DeleteAcquaintanceAsync(Contact item)
         {
-            return restService.DeleteTodoItemAsync(item.contactid.ToString());
+            return restService.DeleteAcquaintanceAsync(item.contactid.ToString());
         }
 
     }

@@ -16,7 +16,7 @@ namespace App1
     {
         HttpClient client;
         public List<Contact> Items { get; private set; }
-        public List<Contact> venues { get; private set; }
+        public List<Contact> acquaintances { get; private set; }
 
         public AcquaintanceRestService()
         {
@@ -32,7 +32,7 @@ namespace App1
             Items = new List<Contact>();
             var cont = new Contact(meetid);
 
-            venues = new List<Contact>();
+            acquaintances = new List<Contact>();
 
             string toEncrypt = id + "," + pin + "," + DateTime.UtcNow.ToString("s");
             string encrypted = DependencyService.Get<EncryptionInterface>().Encrypt(toEncrypt, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
@@ -46,7 +46,7 @@ namespace App1
                 if (response.IsSuccessStatusCode)
                 {
                     string content = await response.Content.ReadAsStringAsync();
-                    venues = JsonConvert.DeserializeObject<List<Contact>>(content);
+                    acquaintances = JsonConvert.DeserializeObject<List<Contact>>(content);
                 }
             }
             catch (Exception ex)
@@ -55,10 +55,10 @@ namespace App1
                 throw;
             }
 
-            return venues;
+            return acquaintances;
         }
 
-        public async Task SaveTodoItemAsync(Contact item)
+        public async Task SaveAcquaintanceAsync(Contact item)
         {
 
             string toEncrypt = User.id + "," + DateTime.UtcNow.ToString("s");
@@ -84,7 +84,7 @@ namespace App1
             }
         }
 
-        public async Task DeleteTodoItemAsync(string id)
+        public async Task DeleteAcquaintanceAsync(string id)
         {
             var uri = new Uri(string.Format(Constants.MainURL + "deleteAcquaintance&id={0}", id));
             try

@@ -7,8 +7,8 @@ namespace App1
     {
         Task<List<Meeting>> RefreshDataAsync();
 
-        Task SaveTodoItemAsync(Meeting item, int secondId);
+        Task SaveMeetingAsync(Meeting item, int secondId);
 
-        Task DeleteTodoItemAsync(string id);
+        Task DeleteMeetingAsync(string id);
     }
 }

@@ -14,20 +14,20 @@ namespace App1
             Debug.WriteLine("JSON tried 1");
         }
 
-		public Task<List<Meeting>> GetTasksAsync()
+		public Task<List<Meeting>> GetMeetingsAsync()
 		{
             Debug.WriteLine("JSON tried 2");
             return restService.RefreshDataAsync();
 		}
 
-		public Task SaveTaskAsync(Meeting item,int secondId)
+		public Task SaveMeetingAsync(Meeting item,int secondId)
 		{
-			return restService.SaveTodoItemAsync(item,secondId);
+			return restService.SaveMeetingAsync(item,secondId);
 		}
 
-		public Task DeleteTaskAsync(Meeting item)
+		public Task DeleteMeetingAsync(Meeting item)
 		{
-			return restService.DeleteTodoItemAsync(item.id.ToString());
+			return restService.DeleteMeetingAsync(item.id.ToString());
 		}
 	}
 }

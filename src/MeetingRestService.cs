@@ -17,7 +17,7 @@ namespace App1
 
 		public List<Meeting> Items { get; private set; }
 
-        public List<Meeting> venues { get; private set; }
+        public List<Meeting> meetings { get; private set; }
 
 		public MeetingRestService()
 		{
@@ -30,7 +30,7 @@ namespace App1
 		{
             Debug.WriteLine("JSON tried 3");
 			Items = new List<Meeting>();
-            venues = new List<Meeting>();
+            meetings = new List<Meeting>();
 
             //encryption part
             var toEncrypt = User.id + "," + DateTime.UtcNow.ToString("s");
@@ -47,7 +47,7 @@ namespace App1
                 if (response.IsSuccessStatusCode)
 				{ 
 					var content = await response.Content.ReadAsStringAsync();
-					venues = JsonConvert.DeserializeObject<List<Meeting>>(content);
+					meetings = JsonConvert.DeserializeObject<List<Meeting>>(content);
                 }
                 
 			}
@@ -57,10 +57,10 @@ namespace App1
                 throw;
             }
 
-			return venues;
+			return meetings;
 		}
 
-		public async Task SaveTodoItemAsync(Meeting item, int secondId)
+		public async Task SaveMeetingAsync(Meeting item, int secondId)
 		{
             //encryption part
             var toEncrypt = User.id + "," + DateTime.UtcNow.ToString("s");
@@ -90,7 +90,7 @@ namespace App1
             }
         }
 
-		public async Task DeleteTodoItemAsync(string id)
+		public async Task DeleteMeetingAsync(string id)
 		{
 			var uri = new Uri(string.Format(Constants.MainURL + "deletemeeting&id={0}", id));
 

@@ -19,15 +19,15 @@ namespace App1.Tests
                 Assert.Equal(1002L, User.id);
 
                 var meetings = new MeetingItemManager(new MeetingRestService());
-                await meetings.SaveTaskAsync(new Meeting(11, 1004), 1004);
-                var listed = await meetings.GetTasksAsync();
+                await meetings.SaveMeetingAsync(new Meeting(11, 1004), 1004);
+                var listed = await meetings.GetMeetingsAsync();
                 Assert.Equal(new[] { (11, 1002L, 1001L), (11, 1002L, 1004L) }, listed.Select(m => (m.conferenceId, m.currentUserId, m.secondUserId)));
 
-                await meetings.DeleteTaskAsync(listed[1]);
-                Assert.Equal(new[] { 1001L }, (await meetings.GetTasksAsync()).Select(m => m.secondUserId));
+                await meetings.DeleteMeetingAsync(listed[1]);
+                Assert.Equal(new[] { 1001L }, (await meetings.GetMeetingsAsync()).Select(m => m.secondUserId));
 
                 bed.StopServer();
-                await Assert.ThrowsAsync<HttpRequestException>(() => meetings.SaveTaskAsync(new Meeting(11, 1003), 1003));
+                await Assert.ThrowsAsync<HttpRequestException>(() => meetings.SaveMeetingAsync(new Meeting(11, 1003), 1003));
             }
         }
 
@@ -38,13 +38,13 @@ namespace App1.Tests
             {
                 bed.SignIn("1001");
                 var acquaintances = new AcquaintanceItemManager(new AcquaintanceRestService());
-                await acquaintances.SaveTaskAsync(new Contact(1004) { fname = "Dimitriou Petros", confid = 11 });
-                var listed = await acquaintances.GetTasksAsync(1001, 1004, "1234");
+                await acquaintances.SaveAcquaintanceAsync(new Contact(1004) { fname = "Dimitriou Petros", confid = 11 });
+                var listed = await acquaintances.GetAcquaintancesAsync(1001, 1004, "1234");
                 Assert.Equal(new[] { (1004L, "Dimitriou Petros", 11) }, listed.Select(c => (c.contactid, c.fname, c.confid)));
-                Assert.Empty(await acquaintances.GetTasksAsync(1002, 0, "1234"));
+                Assert.Empty(await acquaintances.GetAcquaintancesAsync(1002, 0, "1234"));
 
-                await acquaintances.DeleteTaskAsync(listed[0]);
-                Assert.Empty(await acquaintances.GetTasksAsync(1001, 1004, "1234"));
+                await acquaintances.DeleteAcquaintanceAsync(listed[0]);
+                Assert.Empty(await acquaintances.GetAcquaintancesAsync(1001, 1004, "1234"));
             }
         }
     }
