@@ -63,7 +63,7 @@ namespace App1
             SavedUser su = new SavedUser();
             su.dublicateCurrentUser();
             string jsonUser = JsonConvert.SerializeObject(su);
-            await PCLStorageSample(jsonUser);
+            await WriteUserFile(jsonUser);
             if (su == null)
             {
                 MainPage = new NavigationPage(new CustomScanPage());
@@ -104,7 +104,7 @@ namespace App1
         /// Writes into the same folder and file name that the constructor reads back through
         /// PCLRead.
         /// </summary>
-        public async Task PCLStorageSample(string toWrite)
+        public async Task WriteUserFile(string toWrite)
         {
             // Get the root of the local storage.
             IFolder rootFolder = FileSystem.Current.LocalStorage;

@@ -104,7 +104,7 @@ namespace App1
         private async Task SaveUser()
         {
             string jsonUser = JsonConvert.SerializeObject(su);
-            await PCLStorageSample(jsonUser);
+            await WriteUserFile(jsonUser);
             // Confirmed users go to the tabs with "FirstTime"; anyone else sees a warning first
             // and then returns to the scanner.
             if (su.confirmed)
@@ -118,7 +118,7 @@ namespace App1
             }
         }
 
-        public async Task PCLStorageSample(string toWrite)
+        public async Task WriteUserFile(string toWrite)
         {
             // Get the root of the local storage.
             IFolder rootFolder = FileSystem.Current.LocalStorage;

@@ -530,7 +530,7 @@ namespace App1
         {
             SavedUser su = new SavedUser();
             string jsonUser = JsonConvert.SerializeObject(su);
-            await PCLStorageSample(jsonUser);
+            await WriteUserFile(jsonUser);
         }
 
         /// <summary>
@@ -540,7 +540,7 @@ namespace App1
         private async Task SaveUser()
         {
             string jsonUser = JsonConvert.SerializeObject(su);
-            await PCLStorageSample(jsonUser);
+            await WriteUserFile(jsonUser);
 
             DataHandler dhh = new DataHandler();
 
@@ -584,7 +584,7 @@ namespace App1
         /// Always overwrites RalbevoMeetMe/currentuser.txt, whatever is passed in, so it is only
         /// used for the user record.
         /// </summary>
-        public async Task PCLStorageSample(string toWrite)
+        public async Task WriteUserFile(string toWrite)
         {
             var rootFolder = FileSystem.Current.LocalStorage; //app folder, preferred for temp stuff.
 

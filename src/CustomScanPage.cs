@@ -503,7 +503,7 @@ namespace App1
 
 			var jsonUser = JsonConvert.SerializeObject (su);
 
-			await PCLStorageSample(jsonUser);
+			await WriteUserFile(jsonUser);
 
 			// Navigation happens only after the file is written, so the next page can read the
 			// saved profile.
@@ -516,7 +516,7 @@ namespace App1
 		/// Writes the JSON profile to RalbevoMeetMe/currentuser.txt in local storage, replacing any
 		/// earlier file, then reads it back and logs the result.
 		/// </summary>
-		public async Task PCLStorageSample(string toWrite)	{
+		public async Task WriteUserFile(string toWrite)	{
 			// TO SAVE USER WE COULD JUST WRITE, READ AND CREATE A TEXTFILE WITH USER PARSED AS JSON
 			IFolder rootFolder = FileSystem.Current.LocalStorage;
 			IFolder folder = await rootFolder.CreateFolderAsync("RalbevoMeetMe", CreationCollisionOption.OpenIfExists);

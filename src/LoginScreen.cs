@@ -101,12 +101,12 @@ namespace App1
             su.dublicateCurrentUser();
 
             var jsonUser = JsonConvert.SerializeObject(su);
-            await PCLStorageSample(jsonUser);
+            await WriteUserFile(jsonUser);
 
             App.Current.MainPage = new PinPage();
         }
 
-        public async Task PCLStorageSample(string toWrite)
+        public async Task WriteUserFile(string toWrite)
         {
             var rootFolder = FileSystem.Current.LocalStorage;
             var folder = await rootFolder.CreateFolderAsync("RalbevoMeetMe", CreationCollisionOption.OpenIfExists);

@@ -420,14 +420,14 @@ namespace App1
             su.dublicateCurrentUser();
 
             string jsonUser = JsonConvert.SerializeObject(su);
-            await PCLStorageSample(jsonUser);
+            await WriteUserFile(jsonUser);
 
             Application.Current.MainPage = new PinPage();
         }
 
         bool scanning;
 
-        public async Task PCLStorageSample(string toWrite)
+        public async Task WriteUserFile(string toWrite)
         {
             IFolder rootFolder = FileSystem.Current.LocalStorage;
             IFolder folder = await rootFolder.CreateFolderAsync("RalbevoMeetMe", CreationCollisionOption.OpenIfExists);

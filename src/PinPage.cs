@@ -138,7 +138,7 @@ namespace App1
             User.Instance.validated = true;
             sur.validated = true;
             string jsonUser = JsonConvert.SerializeObject(sur);
-            await PCLStorageSample(jsonUser);
+            await WriteUserFile(jsonUser);
             Application.Current.MainPage = new ConfirmPage();
         }
 
@@ -172,7 +172,7 @@ namespace App1
             return text;
         }
 
-        public async System.Threading.Tasks.Task PCLStorageSample(string toWrite)
+        public async System.Threading.Tasks.Task WriteUserFile(string toWrite)
         {
             IFolder rootFolder = FileSystem.Current.LocalStorage;
             IFolder folder = await rootFolder.CreateFolderAsync("RalbevoMeetMe", CreationCollisionOption.OpenIfExists);

@@ -413,13 +413,13 @@ namespace App1
 		{
 			su.setprefs = true;
 			var jsonUser = JsonConvert.SerializeObject (su);
-			await PCLStorageSample (jsonUser);
+			await WriteUserFile (jsonUser);
 
 			App.Current.MainPage = new NavigationPage(new FunctionTab(""))
 			{ BarBackgroundColor = Color.FromHex (Constants.BarColor) };
 		}
 
-		public async Task PCLStorageSample(string toWrite)
+		public async Task WriteUserFile(string toWrite)
 		{
 			IFolder rootFolder = FileSystem.Current.LocalStorage;
 			IFolder folder = await rootFolder.CreateFolderAsync("RalbevoMeetMe", CreationCollisionOption.OpenIfExists);

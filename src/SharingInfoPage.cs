@@ -408,7 +408,7 @@ namespace App1
                         
                     }
                     var jsonUser = JsonConvert.SerializeObject(su);
-                    await PCLStorageSample(jsonUser);
+                    await WriteUserFile(jsonUser);
                     Application.Current.MainPage = new NavigationPage(new CustomScanPage())
                     {
                         BarBackgroundColor = Color.FromHex(Constants.MainBackground),
@@ -655,7 +655,7 @@ namespace App1
 
             su.dublicateCurrentUser();
             var jsonUser = JsonConvert.SerializeObject(su);
-            await PCLStorageSample(jsonUser);
+            await WriteUserFile(jsonUser);
 
         }
         async void SaveUser()
@@ -663,7 +663,7 @@ namespace App1
             su.setprefs = true;
             var jsonUser = JsonConvert.SerializeObject(su);
 
-            await PCLStorageSample(jsonUser);
+            await WriteUserFile(jsonUser);
 
              Application.Current.MainPage = new NavigationPage(new FunctionTab(""))
             {
@@ -671,7 +671,7 @@ namespace App1
             };
 
         }
-        public async System.Threading.Tasks.Task PCLStorageSample(string toWrite)
+        public async System.Threading.Tasks.Task WriteUserFile(string toWrite)
         {
             
             IFolder rootFolder = FileSystem.Current.LocalStorage;
