@@ -30,7 +30,6 @@ namespace App1
         {
             Debug.WriteLine("JSON tried 3");
             Items = new List<Contact>();
-            var cont = new Contact(meetid);
 
             acquaintances = new List<Contact>();
 
@@ -64,9 +63,7 @@ namespace App1
             string toEncrypt = User.id + "," + DateTime.UtcNow.ToString("s");
             string encrypted = DependencyService.Get<EncryptionInterface>().Encrypt(toEncrypt, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
             String encoded = WebUtility.UrlEncode(encrypted);
-            string FullUri = Constants.MainURL;
-            string addon = "setAcquaintance&userid={0}";
-            FullUri = FullUri + addon;
+            string FullUri = Constants.MainURL + "setAcquaintance&userid={0}";
             var uri = new Uri(string.Format(FullUri, encoded));
             try
             {

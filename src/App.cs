@@ -42,7 +42,7 @@ namespace App1
 
                         // The title icon is set on the inner page, not the NavigationPage, because
                         // that is the page whose bar shows it.
-                        NavigationPage.SetTitleIcon(ft, (FileImageSource)Constants.NavBarIcon);
+                        NavigationPage.SetTitleIcon(ft, Constants.NavBarIcon);
 
                         MainPage = np;
                         return;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using Xamarin.Forms;
 using Newtonsoft.Json;
@@ -130,19 +129,12 @@ namespace App1
 
 									var encryptedToken = DependencyService.Get<EncryptionInterface>().Encrypt(toSend, Constants.InvPassPhrase, Constants.InvSaltValue,"", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
 
-									var content1 = new FormUrlEncodedContent(new[]
-									{
-										new KeyValuePair<string, string>("token", encryptedToken)
-									});
-
 									// The token is URL-encoded and sent in the query string,
 									// because the POST itself has no body.
 									string encoded = System.Net.WebUtility.UrlEncode(encryptedToken);
 									string tokenString = string.Format("login&token={0}", encoded);
 
-									var result2 = await client.PostAsync(Constants.MainURL + tokenString, null);
-
-									var postResult = result2;
+									var postResult = await client.PostAsync(Constants.MainURL + tokenString, null);
 
 									var resultContent = await postResult.Content.ReadAsStringAsync();
 

@@ -787,7 +787,7 @@ namespace App1
 
             // The service is resolved through DependencyService, so each platform project must
             // register an implementation of SaveContactInterface.
-            string strey = DependencyService.Get<SaveContactInterface>().SaveContact(con);
+            DependencyService.Get<SaveContactInterface>().SaveContact(con);
 
         }
 

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PCLStorage;
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -58,13 +57,10 @@ namespace App1
                 {
                     using (client)
                     {
-                        long userid = su.id;
-                        
                         client.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", "Mozilla/5.0 (Windows NT 6.1; WOW64; rv:10.0) Gecko/20100101 Firefox/10.0");
                         string toSend = su.id + "," + su.validationPin + "," + DateTime.UtcNow.ToString("s");
                         string encryptedToken = DependencyService.Get<EncryptionInterface>().Encrypt(toSend, Constants.InvPassPhrase, Constants.InvSaltValue, "", Constants.PasswordIterations, Constants.InitVector, Constants.KeySize);
 
-                        FormUrlEncodedContent content = new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("token", encryptedToken) });
                         var encoded = WebUtility.UrlEncode(encryptedToken);
                         string tokenString = string.Format("login&token={0}", encoded);
                         HttpResponseMessage postResult = await client.PostAsync(Constants.MainURL + tokenString, null);
@@ -104,7 +100,6 @@ namespace App1
 
                 if (Check_Pin(pinEntry.Text,savedPin))
                 {
-                    DataHandler dh = new DataHandler();
                     sur.validationPin = savedPin;
                     SaveUser(sur);
                 } 
